@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using CommonLibrary;
-using CommonLibrary.Enums;
 using System.IO;
 using System.Threading;
 using System.Diagnostics;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using FileRecovery.Classes;
-using FileRecovery.Helper;
+using Helper;
 using CommonLibrary.Components;
 using System.Drawing;
 

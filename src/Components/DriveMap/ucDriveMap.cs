@@ -222,7 +222,7 @@ namespace FileRecovery.Components.DriveMap
 				g.FillRectangle(bg, ld.Rectangle);
 				
 				// visualize hd space
-				long d = ld.Size - ld.FreeSpace;
+				ulong d = ld.Size - ld.FreeSpace;
 				// Used space scaled to the width, at least 1 pixel. Width 200, size 100, free 25
 				// gives 150 - 2 = 148, then a shaded width of 147.
 				int dp = Math.Max(1, (int)(ld.Rectangle.Width / (double)ld.Size * d) - 2);
