@@ -111,9 +111,10 @@ namespace FileRecovery.Classes
             else if (CountOfClusters < 65525)
             { //Тип 16
                 FATType = FileRecovery.Enums.FileSystemTypes.FAT16;
-                // On FAT16 the fixed root directory directly follows the FATs.
+                // On FAT16 the fixed root directory directly follows the FATs, and cluster n
+                // starts at FirstDataSector + (n - 2) * SectorsInCluster, after the root region.
                 RootDirectorySector = BPB_ResvdSecCnt + (BPB_NumFATs * FATSz);
-                FirstClusterSector = RootDirectorySector;
+                FirstClusterSector = FirstDataSector - 2UL * SectorsInCluster;
             }
             else
             { //Тип 32
@@ -150,7 +151,7 @@ namespace FileRecovery.Classes
             // FatClusters empty.
             for (long i = 0; i < (long)FATSz; i++)
             {
-                bytes = ReadSector(Pointer, (long)BPB_ResvdSecCnt + (i * BytesPerSector), Offset + offset);
+                bytes = ReadSector(Pointer, BytesPerSector, Offset + ((long)BPB_ResvdSecCnt + i) * BytesPerSector);
 
                 if (FATType == FileRecovery.Enums.FileSystemTypes.FAT16)
                 {
@@ -195,9 +196,9 @@ namespace FileRecovery.Classes
                 if (FATType == FileRecovery.Enums.FileSystemTypes.FAT16)
                 {
                     uint next;
-                    // Values 0xFFF8 and up are FAT16 end-of-chain marks; a missing entry also ends
-                    // the chain.
-                    while (FatClusters.TryGetValue(StartCluster, out next) && next < 0xFFF8)
+                    // Values 0xFFF8 and up are FAT16 end-of-chain marks; a missing or free entry
+                    // (below 2) also ends the chain.
+                    while (FatClusters.TryGetValue(StartCluster, out next) && next >= 2 && next < 0xFFF8)
                     {
                         // A repeated cluster means a loop in the FAT; stopping here keeps the walk
                         // finite.
@@ -337,9 +338,9 @@ namespace FileRecovery.Classes
         {
             var Result = new Dictionary<ulong, FileSystemElement>();
 
-            // Turns the sector back into a cluster number by the same base used on reads; the root
-            // sector on FAT16 gives cluster 0.
-            var ClusterNumber = (uint)((SectorNumber - FirstClusterSector) / SectorsInCluster);
+            // Turns the sector back into a cluster number by the same base used on reads; the fixed
+            // root region is taken as cluster 0, whose FAT entry ends the chain at once.
+            var ClusterNumber = SectorNumber == RootDirectorySector ? 0 : (uint)((SectorNumber - FirstClusterSector) / SectorsInCluster);
                         
             var ClusterChain = new List<uint>();
             if (ClusterNumber < CountOfClusters)
@@ -370,11 +371,12 @@ namespace FileRecovery.Classes
                 }
                 ProcessedClusters.Add(ClusterNumber);
 
-                SectorNumber = FirstClusterSector + ClusterNumber * SectorsInCluster;
-                bytes = ReadSector(Pointer, SectorsInCluster * BytesPerSector, Offset + (long)SectorNumber * BytesPerSector);
+                // Cluster 0 is the whole root region, RootDirSectors long.
+                SectorNumber = ClusterNumber == 0 ? RootDirectorySector : FirstClusterSector + ClusterNumber * SectorsInCluster;
+                bytes = ReadSector(Pointer, (ClusterNumber == 0 ? (long)RootDirSectors : SectorsInCluster) * BytesPerSector, Offset + (long)SectorNumber * BytesPerSector);
 
                 // Начинаем обработку итемов
-                for (var i = 0; i < SectorsInCluster * BytesPerSector; i += 32) // По записи
+                for (var i = 0; i < bytes.Length; i += 32) // По записи
                 {
                     var CurrentBytes = new byte[32];
                     Buffer.BlockCopy(bytes, i, CurrentBytes, 0, 32);
@@ -415,7 +417,7 @@ namespace FileRecovery.Classes
                         i += 32;
                         // A long name may cross into the next cluster of the chain; that cluster
                         // is read here and marked as processed.
-                        if (i == (BytesPerSector * SectorsInCluster))
+                        if (i == bytes.Length)
                         {
                             j++;
                             // The chain ran out inside a long name, so the scan ends without that

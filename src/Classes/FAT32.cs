@@ -184,7 +184,7 @@ namespace FileRecovery.Classes
             
             for (long index = 0; index < (long)FATSz && ClusterIndex < CountOfClusters + 2; index++)
             {
-                sector = FileSystem.ReadSector(this.Pointer, (long)BPB_ResvdSecCnt + (long)index * BytesPerSector, Offset + offset);                
+                sector = FileSystem.ReadSector(this.Pointer, BytesPerSector, Offset + ((long)BPB_ResvdSecCnt + index) * BytesPerSector);                
                 if (this.FATType == FileSystemTypes.FAT16)
                 {
                     for (int bitIndex = 0; bitIndex < BytesPerSector; bitIndex += 2)
@@ -516,8 +516,8 @@ namespace FileRecovery.Classes
                 {
                     if (((byte)item.Attribute & (byte)Attributes.ATTR_DIRECTORY) != 0 && (!item.IsDeleted))
                     {
-                        uint DIR_FstClusLO1 = item.DIR_FstClusLO;
-                        ulong FirstFileSector1 = FirstClusterSector + (ulong)(DIR_FstClusLO1 - 1) * (ulong)SectorsInCluster;
+                        uint DIR_FstClusLO1 = ((uint)item.DIR_FstClusHI << 16) + item.DIR_FstClusLO;
+                        ulong FirstFileSector1 = FirstClusterSector + (ulong)DIR_FstClusLO1 * (ulong)SectorsInCluster;
                         FLFilesSectors.Add(FirstFileSector1);
                     }
                 }

@@ -103,7 +103,7 @@ namespace FileRecovery.Classes
             // Only the first 512 bytes at the partition offset are needed to tell the file system
             // apart.
             var bytes = ReadSector(p, 512, offset);
-            var FSO = GetFileSystemInternal(bytes, offset);
+            var FSO = GetFileSystemInternal(bytes, offset, p);
             if (FSO == null) return null;
             FSO.Drive = DrivePath;
             FSO.Pointer = p;
@@ -122,7 +122,7 @@ namespace FileRecovery.Classes
         /// <param name="bytes"></param>
         /// <param name="offset">смещение</param>
         /// <returns></returns>
-        private static FileSystem GetFileSystemInternal(byte[] bytes, long offset)
+        private static FileSystem GetFileSystemInternal(byte[] bytes, long offset, IntPtr pointer)
         {
             var start = 0x03;
             var ch1 = new byte[8];
@@ -153,8 +153,8 @@ namespace FileRecovery.Classes
                 // A FAT32 stamp builds a FAT32 object that parses the boot sector at once.
                 var Fat = new FAT32();
                 Fat.Offset = offset;
-                // The handle is not set on this object yet, because GetFileSystem assigns Pointer
-                // only after this returns.
+                // The handle is set first, because ProcessFirstSector reads the FAT through it.
+                Fat.Pointer = pointer;
                 Fat.ProcessFirstSector(bytes, offset);
                 return Fat;
             }
@@ -171,10 +171,11 @@ namespace FileRecovery.Classes
 
             if (stamp.Contains("FAT"))
             {
-                // The FAT16 branch does not parse the boot sector, so its geometry fields stay
-                // zero until ProcessFirstSector is called.
+                // The FAT16 branch parses the boot sector and reads the FAT the same way.
                 var Fat = new FAT16();
                 Fat.Offset = offset;
+                Fat.Pointer = pointer;
+                Fat.ProcessFirstSector(bytes, offset);
                 return Fat;
             }
 
