@@ -259,10 +259,11 @@ namespace FileRecovery.Components
             }
             tvFilter.Nodes.Add(root);
             tvFilter.ExpandAll();
-            // Selecting the root raises AfterSelect, which rebuilds FilteredItems from Items.
+            // Set before the root is selected: that raises AfterSelect, which locks FilteredItems
+            // and rebuilds it from Items.
+            FilteredItems = Items;
             tvFilter.SelectedNode = root;
 
-            FilteredItems = Items;
             // Totals are reset only when the step is entered going forward. Coming back from a
             // later step keeps the earlier ticks.
             if (GetWizard().IsNextStep)

@@ -20,6 +20,16 @@ namespace CommonLibrary.Components
 		{
 			DoubleBuffered = true;
 		}
+
+		/// <summary>
+		/// Mono's ListView raises no MouseClick for a click on its items, as Windows' does; it is
+		/// raised here on the mouse-up.
+		/// </summary>
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			OnMouseClick(e);
+		}
 	}
 
 	public class ucBufferedPanel : Panel
