@@ -39,6 +39,17 @@ namespace FileRecovery.Components {
 		}
 
 
+		/// <summary>
+		/// The constructor's Init runs before the step is in a wizard, so Next is turned off here
+		/// when it found no drives.
+		/// </summary>
+		public override void ShowStep() {
+			if(tvDrives.Nodes.Count == 0)
+				BtnsEnableChange(true , false);
+			base.ShowStep();
+		}
+
+
 		private void tvDrives_KeyUp(object sender , KeyEventArgs e) {
 			if(e.KeyCode == Keys.F5)
 				Init();
