@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// A disk image made at run time with an MBR and three partitions: FAT32 (type c), NTFS (7) and
-/// FAT16 (6), each with files copied in and some of them deleted.
+/// FAT16 (6), each with files copied in and some of them deleted: 17 deleted files in all.
 /// </summary>
 public class DiskImage : IDisposable
 {
@@ -35,7 +35,8 @@ for p in p1 p3; do
   for i in $(seq 10 89); do mcopy -i $p.img report.txt ::filler_file_number_$i.txt; done
   mcopy -i $p.img big.bin '::deleted long name.bin'; mcopy -i $p.img report.txt '::Docs/report in docs.txt'
   mcopy -i $p.img inside.txt '::Folder X/inside x.txt'
-  mdel -i $p.img '::deleted long name.bin' '::Docs/report in docs.txt' '::Folder X/inside x.txt'; mrd -i $p.img '::Folder X'
+  for i in 1 2 3 4 5; do mcopy -i $p.img inside.txt ::Docs/note_$i.frdoc; done
+  mdel -i $p.img '::deleted long name.bin' '::Docs/report in docs.txt' '::Folder X/inside x.txt' '::Docs/note_*.frdoc'; mrd -i $p.img '::Folder X'
 done
 ntfscp -q -f p2.img big.bin 'deleted long name.bin'");
 		DeleteFromNtfs(Path.Combine(Folder, "p2.img"), "deleted long name.bin");
@@ -94,7 +95,7 @@ ntfscp -q -f p2.img big.bin 'deleted long name.bin'");
 		}
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		Directory.Delete(Folder, true);
 	}
