@@ -251,7 +251,7 @@ public class WizardTests : IClassFixture<WizardFixture>
 			Assert.True(File.Exists(Path.Combine(target, "Docs", "(1)_report in docs.txt")));
 			Assert.Equal(target, ((ucFinishStep)wizard.Step).TargetFolder);
 
-			Ui.Raise(wizard.Find<ucLinkLabel>().Parent.Controls.OfType<ucLinkLabel>().Single(l => l.Text.StartsWith("Start over")), "OnClick", EventArgs.Empty);
+			Ui.Raise(wizard.Find<ucLinkLabel>(), "OnClick", EventArgs.Empty);
 			Assert.IsType<ucWelcomeStep>(wizard.Step);
 			Assert.NotSame(welcome, wizard.Step);
 		}

@@ -127,7 +127,7 @@ namespace CommonLibrary.Components.Steps
 
 	public class ucFinishStep : ucStep
 	{
-		private readonly ucLinkLabel llTargetFolder = new ucLinkLabel { Bounds = new Rectangle(50, 70, 600, 18) };
+		private readonly Label lblTargetFolder = new Label { Bounds = new Rectangle(50, 70, 600, 18) };
 		private readonly ucLinkLabel llStartOver = new ucLinkLabel { Bounds = new Rectangle(50, 110, 600, 18) };
 
 		/// <summary>
@@ -137,8 +137,8 @@ namespace CommonLibrary.Components.Steps
 
 		public string TargetFolder
 		{
-			get { return llTargetFolder.Url; }
-			set { llTargetFolder.Text = llTargetFolder.Url = value; }
+			get { return lblTargetFolder.Text; }
+			set { lblTargetFolder.Text = value; }
 		}
 
 		public ucFinishStep()
@@ -148,7 +148,7 @@ namespace CommonLibrary.Components.Steps
 			Controls.Add(new Label { Text = StringTranslator.Translate("The recovered files were saved to:"), Bounds = new Rectangle(50, 50, 600, 18) });
 			llStartOver.Text = StringTranslator.Translate("Start over: recover files again");
 			llStartOver.Click += (s, e) => ReInitApp?.Invoke(this, EventArgs.Empty);
-			Controls.Add(llTargetFolder);
+			Controls.Add(lblTargetFolder);
 			Controls.Add(llStartOver);
 		}
 
