@@ -9,7 +9,6 @@ public static class Windows32
 {
 	public struct OVERLAPPED
 	{
-		public IntPtr Internal;
 		public IntPtr InternalHigh;
 		public long Offset;
 		public IntPtr hEvent;
