@@ -83,7 +83,7 @@ namespace CommonLibrary.Classes
 			return settings;
 		}
 
-		public static string FileName
+		private static string FileName
 		{
 			get { return Path.Combine(Folders.Data, "log.txt"); }
 		}
