@@ -23,7 +23,7 @@ public class WizardTests : IClassFixture<WizardFixture>
 		this.disk = disk;
 	}
 
-	static void RunProgram(Ui ui)
+	static void RunProgram()
 	{
 		typeof(MainForm).Assembly.GetType("FileRecovery.Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
 	}
@@ -43,8 +43,8 @@ public class WizardTests : IClassFixture<WizardFixture>
 					form.Close();
 				}
 			};
-			RunProgram(ui);
-			RunProgram(ui);
+			RunProgram();
+			RunProgram();
 			Assert.Equal(new[] { "Language" }, ui.Captions);
 			Assert.Equal(new[] { "ucWelcomeStep", "ucWelcomeStep" }, seen);
 			Assert.Contains("<FirstStart>false</FirstStart>", File.ReadAllText(disk.ConfigFile("Settings.xml")));
@@ -73,7 +73,7 @@ public class WizardTests : IClassFixture<WizardFixture>
 				else if (form is MainForm && ui.Captions.Contains("Error"))
 					form.Close();
 			};
-			RunProgram(ui);
+			RunProgram();
 			Assert.Contains("Error", ui.Captions);
 			Assert.Contains("a test error", File.ReadAllText(disk.ConfigFile("log.txt")));
 		}
