@@ -19,6 +19,10 @@ public static class Windows32
 		public IntPtr hIcon;
 	}
 
+	public static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
+
+	public const int ERROR_IO_PENDING = 997;
+
 	public enum WaitFlags : int
 	{
 		WAIT_OBJECT_0 = 0,
@@ -26,7 +30,8 @@ public static class Windows32
 	}
 
 	/// <summary>
-	/// Opens the path for reading whatever access is asked; IntPtr.Zero when it can't be opened.
+	/// Opens the path for reading whatever access is asked; INVALID_HANDLE_VALUE when it can't be
+	/// opened.
 	/// </summary>
 	public static IntPtr CreateFile(string fileName, uint desiredAccess, uint shareMode, IntPtr securityAttributes,
 		uint creationDisposition, uint flagsAndAttributes, IntPtr templateFile)
@@ -38,15 +43,18 @@ public static class Windows32
 		}
 		catch (Exception)
 		{
-			return IntPtr.Zero;
+			return INVALID_HANDLE_VALUE;
 		}
 	}
 
 	/// <summary>
-	/// Reads up to count bytes at overlapped.Offset; fewer at the end of the file.
+	/// Reads up to count bytes at overlapped.Offset; fewer at the end of the file. The read ends
+	/// before it returns; false for INVALID_HANDLE_VALUE.
 	/// </summary>
 	public static bool ReadFile(IntPtr file, byte[] buffer, int count, ref long bytesRead, ref OVERLAPPED overlapped)
 	{
+		if (file == INVALID_HANDLE_VALUE)
+			return false;
 		var stream = GCHandle.FromIntPtr(file).Target as FileStream;
 		if (stream == null)
 			return false;
@@ -72,6 +80,14 @@ public static class Windows32
 	public static int WaitForSingleObject(IntPtr handle, int milliseconds)
 	{
 		return (int)WaitFlags.WAIT_OBJECT_0;
+	}
+
+	/// <summary>
+	/// Reads end before ReadFile returns, so the result is always there.
+	/// </summary>
+	public static bool GetOverlappedResult(IntPtr file, ref OVERLAPPED overlapped, ref long bytesRead, bool wait)
+	{
+		return true;
 	}
 
 	public static bool CancelIo(IntPtr file)

@@ -148,7 +148,7 @@ public class WizardTests : IClassFixture<WizardFixture>
 
 			wizard.Scan("disk.img");
 			Assert.Equal("ucFastScanResultStep", wizard.Step.GetType().Name);
-			Assert.Equal("All FileTypes (17)", wizard.Find<TreeView>("tvFilter").Nodes[0].Text);
+			Assert.Equal("All FileTypes (22)", wizard.Find<TreeView>("tvFilter").Nodes[0].Text);
 		}
 	}
 
@@ -178,7 +178,7 @@ public class WizardTests : IClassFixture<WizardFixture>
 			Assert.False(wizard.NextEnabled);
 
 			Ui.Raise(list, "OnColumnClick", new ColumnClickEventArgs(0));
-			Assert.Equal("deleted long name.bin", name(0));
+			Assert.Equal("_OTES.MD", name(0));
 			Ui.Raise(list, "OnColumnClick", new ColumnClickEventArgs(0));
 			Assert.Equal("report in docs.txt", name(0));
 

@@ -18,7 +18,7 @@ namespace FileRecovery.Classes
 
         /// <summary>
         /// Clusters already scanned as directory data; checking it stops the walk from revisiting a
-        /// cluster reached by two paths or a loop.
+        /// cluster reached by two paths or a loop. Each listing starts it afresh.
         /// </summary>
         public List<uint> ProcessedClusters = new List<uint>();
 
@@ -189,8 +189,9 @@ namespace FileRecovery.Classes
         {
             var FATDataRuns = new List<DataRun>();
             var ClusterChain = new List<uint>();
-            // A start cluster at or past CountOfClusters yields an empty list.
-            if (StartCluster < CountOfClusters)
+            // Data clusters are numbered 2 to CountOfClusters + 1; a start cluster past them yields
+            // an empty list.
+            if (StartCluster < CountOfClusters + 2)
             {
                 ClusterChain.Add(StartCluster);
                 if (FATType == FileRecovery.Enums.FileSystemTypes.FAT16)
@@ -258,11 +259,11 @@ namespace FileRecovery.Classes
             fatEntity.Name = name.Trim();
 
             fatEntity.Attribute = (FileRecovery.Enums.Attributes)(byte)BitConverter.ToChar(bytes, 11);
-            // A short name that is not a directory and fills all 11 bytes is split into an 8-char
-            // base and 3-char extension with a dot.
-            if (((byte)fatEntity.Attribute & 0x10) == 0 && fatEntity.Name.Length == 11)
+            // A short name that is not a directory and has an extension is split into its 8-char
+            // base and its extension of up to 3 chars, with a dot.
+            if (((byte)fatEntity.Attribute & 0x10) == 0 && name.Substring(8).Trim().Length > 0)
             {
-                fatEntity.Name = fatEntity.Name.Substring(0, 8).Trim() + "." + fatEntity.Name.Substring(8, 3);
+                fatEntity.Name = name.Substring(0, 8).Trim() + "." + name.Substring(8, 3).Trim();
             }
 
             fatEntity.DIR_FstClusLO = BitConverter.ToUInt16(bytes, 26);
@@ -343,7 +344,7 @@ namespace FileRecovery.Classes
             var ClusterNumber = SectorNumber == RootDirectorySector ? 0 : (uint)((SectorNumber - FirstClusterSector) / SectorsInCluster);
                         
             var ClusterChain = new List<uint>();
-            if (ClusterNumber < CountOfClusters)
+            if (ClusterNumber < CountOfClusters + 2)
             {
                 ClusterChain.Add(ClusterNumber);
                 uint next;
@@ -591,6 +592,7 @@ namespace FileRecovery.Classes
         {
             UInt64 StartNumber = FileEntryStartNumber;
             RootDirectoryID = FileEntryRoot_Files;
+            ProcessedClusters.Clear();
             var result = new Dictionary<ulong, FileSystemElement>();
             // The lock is on a new local object, so no other thread can hold it.
             lock (result)
@@ -673,56 +675,57 @@ namespace FileRecovery.Classes
                 long Total = 0;
 
                 byte[] bytes;
-                var bw = new BinaryWriter(File.OpenWrite(Path));
-
-                foreach (var Cluster in bc)
+                using (var bw = new BinaryWriter(File.Create(Path)))
                 {
-                    // Cluster 0 is taken as the end of the chain.
-                    if (Cluster == 0)
-                        break;
-
-                    ulong SectorNumber = FirstClusterSector + Cluster * SectorsInCluster;
-
-                    for (var sc = 0; sc < SectorsInCluster; sc++)
+                    foreach (var Cluster in bc)
                     {
-                        int rSize = (int)BytesPerSector;
-                        // The last sector is cut to the bytes still owed, for example 1000 bytes
-                        // left and 512-byte sectors writes 512 then 488.
-                        if (Total + rSize > FI.Size)
-                            rSize = (int)(FI.Size - Total);
+                        // Cluster 0 is taken as the end of the chain.
+                        if (Cluster == 0)
+                            break;
 
-                        bytes = ReadSector(Pointer, BytesPerSector, Offset + ((long)SectorNumber + sc) * BytesPerSector);
-                        bw.Write(bytes, 0, rSize);
+                        ulong SectorNumber = FirstClusterSector + Cluster * SectorsInCluster;
 
-                        // Counts the full sector even when fewer bytes were written.
-                        Total += BytesPerSector;
-                        RecoveredProgress += BytesPerSector;
+                        for (var sc = 0; sc < SectorsInCluster; sc++)
+                        {
+                            int rSize = (int)BytesPerSector;
+                            // The last sector is cut to the bytes still owed, for example 1000 bytes
+                            // left and 512-byte sectors writes 512 then 488.
+                            if (Total + rSize > FI.Size)
+                                rSize = (int)(FI.Size - Total);
+
+                            bytes = ReadSector(Pointer, BytesPerSector, Offset + ((long)SectorNumber + sc) * BytesPerSector);
+                            bw.Write(bytes, 0, rSize);
+
+                            // Counts the full sector even when fewer bytes were written.
+                            Total += BytesPerSector;
+                            RecoveredProgress += BytesPerSector;
+
+                            if (Total > FI.Size || isCanceled)
+                                break;
+
+                        }
 
                         if (Total > FI.Size || isCanceled)
                             break;
 
                     }
-
-                    if (Total > FI.Size || isCanceled)
-                        break;
-
+                    bw.Close();
                 }
-                bw.Close();
             }
             else
             {
                 // No data runs: reads the file as contiguous sectors from FirstFileSector, 100
                 // sectors at a time.
-                var bw = new BinaryWriter(File.OpenWrite(Path));
+                using (var bw = new BinaryWriter(File.Create(Path)))
                 {
                     long Total = 0;
                     {
                         byte[] bytes;
                         int rSize = (int)BytesPerSector * 100;
                         {
-                            // Holds a sector count, not a cluster count; any remainder under one
-                            // sector is not read.
-                            var Clusters = FI.Size / (int)BytesPerSector;
+                            // Holds a sector count, not a cluster count, rounded up so that a last
+                            // part sector is read too.
+                            var Clusters = (FI.Size + (int)BytesPerSector - 1) / (int)BytesPerSector;
                             for (long i = (long)FI.FirstFileSector; i < (long)FI.FirstFileSector + Clusters; i += 100)
                             {
                                 if (Total + rSize > FI.Size)

@@ -155,8 +155,10 @@ namespace FileRecovery.Classes
                 //FAT16
                 this.FATType = FileSystemTypes.FAT16;
 
+                // Корневой каталог следует за FAT, а кластер n начинается
+                // с FirstDataSector + (n - 2) * SectorsInCluster, после корневого каталога.
                 RootDirectorySector = BPB_ResvdSecCnt + (BPB_NumFATs * FATSz);
-                FirstClusterSector = RootDirectorySector;
+                FirstClusterSector = FirstDataSector - 2UL * SectorsInCluster;
             }
             else
             {
@@ -226,7 +228,7 @@ namespace FileRecovery.Classes
             List<DataRun> result = new List<DataRun>();
             List<uint> Clusters = new List<uint>();
             
-            if (StartCluster < CountOfClusters)
+            if (StartCluster < CountOfClusters + 2)
             {
                 Clusters.Add(StartCluster);                
                 if (FATType == FileSystemTypes.FAT32)
@@ -298,9 +300,9 @@ namespace FileRecovery.Classes
 
             if ((byte)(Result.Attribute & Attributes.ATTR_DIRECTORY) == 0)
             {
-                if (Result.Name.Length == 11)
+                if (NameString.Substring(8).Trim().Length > 0)
                 {
-                    Result.Name = Result.Name.Substring(0, 8).Trim() + "." + Result.Name.Substring(8, 3);
+                    Result.Name = NameString.Substring(0, 8).Trim() + "." + NameString.Substring(8, 3).Trim();
                 }
             }
 
@@ -392,14 +394,15 @@ namespace FileRecovery.Classes
             try
             {
                 Dictionary<ulong, FileSystemElement> Result = new Dictionary<ulong, FileSystemElement>();
-                uint Cluster = (uint)((SectorNumber - FirstClusterSector) / (ulong)SectorsInCluster);
+                //на FAT16 корневая область считается кластером 0
+                uint Cluster = FATType == FileSystemTypes.FAT16 && SectorNumber == RootDirectorySector ? 0 : (uint)((SectorNumber - FirstClusterSector) / (ulong)SectorsInCluster);
 
                 List<uint> Clusters = new List<uint>();
-                if (Cluster < CountOfClusters)
+                if (Cluster < CountOfClusters + 2)
                 {
                     //Считываем цепочку кластеров
                     Clusters.Add(Cluster);                    
-                    while (FatClusters[Cluster] > 2 && FatClusters[Cluster] < 0x0FFFFFF8)
+                    while (FatClusters[Cluster] > 2 && FatClusters[Cluster] < (FATType == FileSystemTypes.FAT16 ? 0xFFF8u : 0x0FFFFFF8u))
                     {
                         if (!FatClusters.ContainsKey(FatClusters[Cluster]) || Clusters.Contains(FatClusters[Cluster]))
                         {
@@ -419,10 +422,11 @@ namespace FileRecovery.Classes
                     if (ProcessedClusters.Contains(CurrCluster))
                         break;
                     ProcessedClusters.Add(CurrCluster);
-                    ulong FirstSectorOfCluster = FirstClusterSector + (ulong)CurrCluster * (ulong)SectorsInCluster;
-                    byte[] bytes1 = FileSystem.ReadSector(this.Pointer, (long)SectorsInCluster * BytesPerSector, this.Offset + (long)FirstSectorOfCluster * BytesPerSector);
+                    bool RootArea = FATType == FileSystemTypes.FAT16 && CurrCluster == 0;
+                    ulong FirstSectorOfCluster = RootArea ? RootDirectorySector : FirstClusterSector + (ulong)CurrCluster * (ulong)SectorsInCluster;
+                    byte[] bytes1 = FileSystem.ReadSector(this.Pointer, (long)(RootArea ? RootDirSectors : SectorsInCluster) * BytesPerSector, this.Offset + (long)FirstSectorOfCluster * BytesPerSector);
                     //каждый по 32 байта                                        
-                    for (int sectorData = 0; sectorData < SectorsInCluster * BytesPerSector; sectorData += 32)
+                    for (int sectorData = 0; sectorData < bytes1.Length; sectorData += 32)
                     {
                         FatEntity NewItem = null;
                         try
@@ -464,7 +468,7 @@ namespace FileRecovery.Classes
 
                                 byte[] bytesForward = new byte[32];
                                 sectorData += 32;
-                                if (sectorData == BytesPerSector * SectorsInCluster)
+                                if (sectorData == bytes1.Length)
                                 {
                                     clsIndex++;
                                     CurrCluster = Clusters[clsIndex];
@@ -644,6 +648,7 @@ namespace FileRecovery.Classes
         {
             ulong StartNumber = FileEntryStartNumber; 
             RootDirectoryID = 1;  
+            ProcessedClusters.Clear();
             Dictionary<ulong, FileSystemElement> Result = new Dictionary<ulong, FileSystemElement>();
             lock (Result)
             {
@@ -709,60 +714,64 @@ namespace FileRecovery.Classes
                         Clusters.Add(Clusters[0] + i);
                     }
                 }
-                BinaryWriter bw = new BinaryWriter(File.OpenWrite(Path));
-                long bytesWrited = 0;
-
-                foreach (uint SectorID in Clusters)
+                using (BinaryWriter bw = new BinaryWriter(File.Create(Path)))
                 {
+                    long bytesWrited = 0;
 
-                    if (SectorID == 0)
+                    foreach (uint SectorID in Clusters)
                     {
-                        break;
-                    }
 
-                    ulong FirstSectorOfCluster = FirstClusterSector + (ulong)SectorID * (ulong)SectorsInCluster;
-                    for (int i = 0; i < SectorsInCluster; i++)
-                    {
-                        var toRead = (int)BytesPerSector;
-                        if (bytesWrited + toRead > FI.Size)
-                            toRead = (int)(FI.Size - bytesWrited);
-                        byte[] datawrite = FileSystem.ReadSector(this.Pointer, (long)BytesPerSector, this.Offset + ((long)FirstSectorOfCluster + i) * (long)BytesPerSector);
-                        bw.Write(datawrite, 0, toRead);
-                        bytesWrited += BytesPerSector;
-                        this.RecoveredProgress += BytesPerSector;
+                        if (SectorID == 0)
+                        {
+                            break;
+                        }
+
+                        ulong FirstSectorOfCluster = FirstClusterSector + (ulong)SectorID * (ulong)SectorsInCluster;
+                        for (int i = 0; i < SectorsInCluster; i++)
+                        {
+                            var toRead = (int)BytesPerSector;
+                            if (bytesWrited + toRead > FI.Size)
+                                toRead = (int)(FI.Size - bytesWrited);
+                            byte[] datawrite = FileSystem.ReadSector(this.Pointer, (long)BytesPerSector, this.Offset + ((long)FirstSectorOfCluster + i) * (long)BytesPerSector);
+                            bw.Write(datawrite, 0, toRead);
+                            bytesWrited += BytesPerSector;
+                            this.RecoveredProgress += BytesPerSector;
+                            if (bytesWrited > FI.Size || isCanceled)
+                            {
+                                break;
+                            }
+                        }
                         if (bytesWrited > FI.Size || isCanceled)
                         {
                             break;
                         }
                     }
-                    if (bytesWrited > FI.Size || isCanceled)
-                    {
-                        break;
-                    }
+                    bw.Close();
                 }
-                bw.Close();
             }
             else
             {
-                BinaryWriter bw = new BinaryWriter(File.OpenWrite(Path));
-                long bytesWritten = 0;
-                byte[] datawrite;
-
-                int readed = (int)this.BytesPerSector * 100;
-                for (long i = FI.Size / (int)this.BytesPerSector, j = (long)FI.FirstFileSector; j < (long)FI.FirstFileSector + i; j += 100)
+                using (BinaryWriter bw = new BinaryWriter(File.Create(Path)))
                 {
-                    if (bytesWritten + readed > FI.Size)
-                        readed = (int)(FI.Size - bytesWritten);
-                    datawrite = FileSystem.ReadSector(this.Pointer, readed, this.Offset + j * (long)BytesPerSector);
-                    bw.Write(datawrite, 0, readed);
-                    bytesWritten += readed;
-                    this.RecoveredProgress += readed;
-                    if (bytesWritten > FI.Size || isCanceled)
+                    long bytesWritten = 0;
+                    byte[] datawrite;
+
+                    int readed = (int)this.BytesPerSector * 100;
+                    for (long i = (FI.Size + (int)this.BytesPerSector - 1) / (int)this.BytesPerSector, j = (long)FI.FirstFileSector; j < (long)FI.FirstFileSector + i; j += 100)
                     {
-                        break;
+                        if (bytesWritten + readed > FI.Size)
+                            readed = (int)(FI.Size - bytesWritten);
+                        datawrite = FileSystem.ReadSector(this.Pointer, readed, this.Offset + j * (long)BytesPerSector);
+                        bw.Write(datawrite, 0, readed);
+                        bytesWritten += readed;
+                        this.RecoveredProgress += readed;
+                        if (bytesWritten > FI.Size || isCanceled)
+                        {
+                            break;
+                        }
                     }
+                    bw.Close();
                 }
-                bw.Close();
             }
         }
         #endregion  

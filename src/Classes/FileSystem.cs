@@ -86,7 +86,7 @@ namespace FileRecovery.Classes
         private static IntPtr OpenDrive(string path)
         {
             // Opens the device for read and write with read and write sharing on an existing path;
-            // a zero handle is treated as failure by the caller.
+            // INVALID_HANDLE_VALUE (-1) is returned on failure.
             return Windows32.CreateFile(path, 3221225472u, 3u, IntPtr.Zero, 3u, 1610612864u, IntPtr.Zero);
         }
 
@@ -99,7 +99,7 @@ namespace FileRecovery.Classes
             DrivePath = Path;
             var p = OpenDrive(Path);
             // Returns null without reading when the drive could not be opened.
-            if (p == IntPtr.Zero) return null;
+            if (p == Windows32.INVALID_HANDLE_VALUE) return null;
             // Only the first 512 bytes at the partition offset are needed to tell the file system
             // apart.
             var bytes = ReadSector(p, 512, offset);

@@ -99,7 +99,8 @@ namespace FileRecovery.Classes
                 TI.StartNumber++;
                              
             }
-            ThreadsSync[num] = true;
+            lock (Sync)
+                ThreadsSync[num] = true;
         }
         /// <summary>
         /// object for threads synchronization
@@ -135,6 +136,9 @@ namespace FileRecovery.Classes
             catch
             {}
             #endregion
+            // Without a readable $MFT record there is nothing to list.
+            if (FI == null)
+                return Files;
 
             UInt32 threadNumber = 0;
             ulong clusterCount = 0;
@@ -164,7 +168,8 @@ namespace FileRecovery.Classes
 
                     byte[] temp = null;
                     temp = FileSystem.ReadSector(Pointer, (uint)LastMpByte, Offset + (long)Map);
-                    ThreadsSync.Add(threadNumber, false);
+                    lock (Sync)
+                        ThreadsSync.Add(threadNumber, false);
                     ThreadNumbers.Add(threadNumber);
                     var TI1 = new ThreadInfo();
                     TI1.Bytes = temp;
@@ -274,65 +279,69 @@ namespace FileRecovery.Classes
             {
                 List<UInt32> clusters = FI.GetClusterChain();
 
-                BinaryWriter writer = new BinaryWriter(File.OpenWrite(Path));
-                long Writed = 0;
-                byte[] temp;
-
-                // if file is resident
-                if (FI.Content != null)
+                using (BinaryWriter writer = new BinaryWriter(File.Create(Path)))
                 {
-                    this.RecoveredProgress += FI.Size;
-                    writer.Write(FI.Content, 0, (int)FI.Size);
-                    writer.Close();
-                    return;
-                }
+                    long Writed = 0;
+                    byte[] temp;
 
-                foreach (var cluster in clusters)
-                {
-                    if (cluster == 0)
-                        break;
-                    ulong startcluster = cluster * this.SectorsInCluster;
-
-                    for (int index = 0; index < this.SectorsInCluster; index++)
+                    // if file is resident
+                    if (FI.Content != null)
                     {
-                        int bytesCount = (int)this.BytesPerSector;
-                        if (Writed + bytesCount > FI.Size)
-                            bytesCount = (int)(FI.Size - Writed);
+                        this.RecoveredProgress += FI.Size;
+                        writer.Write(FI.Content, 0, (int)FI.Size);
+                        writer.Close();
+                        return;
+                    }
 
-                        temp = FileSystem.ReadSector(Pointer, this.BytesPerSector, Offset + ((long)startcluster + index) * this.BytesPerSector);
-                        writer.Write(temp, 0, bytesCount);
-                        Writed += this.BytesPerSector;
+                    foreach (var cluster in clusters)
+                    {
+                        if (cluster == 0)
+                            break;
+                        ulong startcluster = cluster * this.SectorsInCluster;
 
-                        this.RecoveredProgress += this.BytesPerSector;
+                        for (int index = 0; index < this.SectorsInCluster; index++)
+                        {
+                            int bytesCount = (int)this.BytesPerSector;
+                            if (Writed + bytesCount > FI.Size)
+                                bytesCount = (int)(FI.Size - Writed);
 
+                            temp = FileSystem.ReadSector(Pointer, this.BytesPerSector, Offset + ((long)startcluster + index) * this.BytesPerSector);
+                            writer.Write(temp, 0, bytesCount);
+                            Writed += this.BytesPerSector;
+
+                            this.RecoveredProgress += this.BytesPerSector;
+
+                            if ((Writed > FI.Size) || isCanceled) break;
+                        }
                         if ((Writed > FI.Size) || isCanceled) break;
                     }
-                    if ((Writed > FI.Size) || isCanceled) break;
+                    writer.Close();
                 }
-                writer.Close();
             }
             // if no clusters it's SHADOW FILE
             else
             {
-                BinaryWriter writer = new BinaryWriter(File.OpenWrite(Path));
-                long Writed = 0;
-                byte[] temp;
-                int count = (int)this.BytesPerSector * 100;
-                long length = FI.Size / (int)this.BytesPerSector;
-
-                for (long i = (long)FI.FirstFileSector; i < (long)FI.FirstFileSector + length; i += 100)
+                using (BinaryWriter writer = new BinaryWriter(File.Create(Path)))
                 {
-                    if (Writed + count > FI.Size)
-                        count = (int)(FI.Size - Writed);
+                    long Writed = 0;
+                    byte[] temp;
+                    int count = (int)this.BytesPerSector * 100;
+                    long length = (FI.Size + (int)this.BytesPerSector - 1) / (int)this.BytesPerSector;
 
-                    temp = FileSystem.ReadSector(Pointer, count, Offset + i * this.BytesPerSector);
-                    writer.Write(temp, 0, count);
-                    Writed += count;
-                    this.RecoveredProgress += count;
-                    if ((Writed > FI.Size) || isCanceled) break;
+                    for (long i = (long)FI.FirstFileSector; i < (long)FI.FirstFileSector + length; i += 100)
+                    {
+                        if (Writed + count > FI.Size)
+                            count = (int)(FI.Size - Writed);
+
+                        temp = FileSystem.ReadSector(Pointer, count, Offset + i * this.BytesPerSector);
+                        writer.Write(temp, 0, count);
+                        Writed += count;
+                        this.RecoveredProgress += count;
+                        if ((Writed > FI.Size) || isCanceled) break;
                 
+                    }
+                    writer.Close();
                 }
-                writer.Close();
             }
         }
 
@@ -384,34 +393,43 @@ namespace FileRecovery.Classes
 
             if (counter > 3)
             {
-                this.RecordsFound++;
+                lock (Sync) this.RecordsFound++;
                 NTFS_FileRecord MFTHeader = new NTFS_FileRecord();
+                // The last two bytes of each 512-byte block hold the update sequence number; the
+                // bytes they replaced are in the update sequence array and are put back first.
+                MFTHeader.wFixupOffset = BitConverter.ToUInt16(bytes, offset + 4);
+                MFTHeader.wFixupSize = BitConverter.ToUInt16(bytes, offset + 6);
+                for (int i = 1; i < MFTHeader.wFixupSize && i * 512 <= 1024 && MFTHeader.wFixupOffset + i * 2 + 1 < 1024; i++)
+                {
+                    bytes[offset + i * 512 - 2] = bytes[offset + MFTHeader.wFixupOffset + i * 2];
+                    bytes[offset + i * 512 - 1] = bytes[offset + MFTHeader.wFixupOffset + i * 2 + 1];
+                }
                 MFTHeader.Flags = BitConverter.ToUInt16(bytes, offset + 22);
                 // deleted folder
                 if (MFTHeader.Flags == 2)
                 {
                     temp.IsFolder = true;
                     temp.IsDeleted = true;
-                    this.DeletedFolders++;
+                    lock (Sync) this.DeletedFolders++;
                 
                 }
                 // folder
                 else if (MFTHeader.Flags == 3)
                 {
                     temp.IsFolder = true;
-                    this.FoldersCount++;
+                    lock (Sync) this.FoldersCount++;
                 }
                 // deleted file
                 else if (MFTHeader.Flags == 0)
                 {
                     temp.IsDeleted = true;
-                    this.DeletedFiles++;
+                    lock (Sync) this.DeletedFiles++;
                 }
                 // file record
                 else if (MFTHeader.Flags == 1)
-                    this.FilesCount++;
+                    lock (Sync) this.FilesCount++;
                 else
-                    this.FilesCount++;
+                    lock (Sync) this.FilesCount++;
 
                 MFTHeader.RecLength = BitConverter.ToUInt16(bytes, offset + 24);
                 MFTHeader.AllLength = BitConverter.ToUInt16(bytes, offset + 28);
@@ -461,6 +479,9 @@ namespace FileRecovery.Classes
                             break;
                         // Non resident Data
                         case 0x80:
+                            // A named data attribute is an alternate stream, not the file's data.
+                            if (Attrib.NameLength != 0)
+                                break;
                             if (Attrib.NonResFlag == 1)
                             {
                                 if (offset_attr + 56 > attrEnd)
@@ -606,6 +627,8 @@ namespace FileRecovery.Classes
 
             if ((long)offset + 2 > bytes.Length)
                 return clusters;
+            // Records lie at multiples of 1024 in the buffer; the runs end with their record.
+            uint recordEnd = offset / 1024 * 1024 + 1024;
             byte FirstByte = (byte)BitConverter.ToChar(bytes, (int)offset);
             byte sizebyte = 0;
             byte offsetbyte = 0;
@@ -627,7 +650,7 @@ namespace FileRecovery.Classes
                     clusoffs += Save_LCN;
                 Save_LCN = clusoffs;
                 clusters.Add(new DataRun() { Length = (uint)clust, StartCluster = (uint)clusoffs });
-                if (offset >= 1024)
+                if (offset >= recordEnd)
                     break;
                 FirstByte = (byte)BitConverter.ToChar(bytes, (int)offset);
             }
@@ -654,7 +677,7 @@ namespace FileRecovery.Classes
                 {
                     filename[i] = bytes[offset + 66 + i];
                 }
-                FI.Name = Encoding.Unicode.GetString(filename).Trim();
+                FI.ShortName = Encoding.Unicode.GetString(filename).Trim();
                 return;
             }
             if ((ucFileNameSpaceID == 0x00) || (ucFileNameSpaceID == 0x01) || (ucFileNameSpaceID == 0x03))

@@ -192,6 +192,9 @@ namespace FileRecovery.Components
             {
                 partitionNameScan = partition.Caption;
                 FileSystem fileSystem = partition.GetFileSystem();
+                // A drive that could not be opened gives no file system, so nothing is read there.
+                if (fileSystem == null)
+                    continue;
                 currentFileSystem = fileSystem;
 
                 Dictionary<UInt64, FileSystemElement> fsEntriesData = currentFileSystem.GetFiles(partition.Caption);
