@@ -111,6 +111,14 @@ public static class Windows32
 	}
 
 	/// <summary>
+	/// There is no shell here, so no icon handle is ever handed out and there is none to destroy.
+	/// </summary>
+	public static bool DestroyIcon(IntPtr icon)
+	{
+		return false;
+	}
+
+	/// <summary>
 	/// There is no shell here: no file info, so zero.
 	/// </summary>
 	public static IntPtr SHGetFileInfo(string path, uint fileAttributes, ref SHFILEINFO info, uint fileInfoSize, uint flags)

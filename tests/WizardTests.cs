@@ -256,4 +256,27 @@ public class WizardTests : IClassFixture<WizardFixture>
 			Assert.NotSame(welcome, wizard.Step);
 		}
 	}
+
+	[Fact]
+	public void RecoveryThatFailsSaysSoAndGoesBackToTheTargetFolder()
+	{
+		// A folder in the target that has the file's name: the file can't be written there.
+		string target = Path.Combine(disk.Folder, "blocked");
+		Directory.CreateDirectory(Path.Combine(target, "deleted long name.bin"));
+		using (var wizard = new Wizard())
+		{
+			wizard.ToDrives();
+			wizard.Scan("D:");
+			var list = wizard.Find<ListView>("lvSubElements");
+			list.Items[Enumerable.Range(0, list.VirtualListSize).First(i => list.Items[i].Text == "deleted long name.bin")].Selected = true;
+			Ui.Raise(list, "OnKeyUp", new KeyEventArgs(Keys.Space));
+			wizard.Next();
+			wizard.Find<TextBox>().Text = target;
+			wizard.Next();
+			Ui.Pump(() => !(wizard.Step is FileRecovery.Components.ucRecoveryStep));
+
+			Assert.Equal(new[] { "Error" }, wizard.Captions);
+			Assert.IsType<ucTargetFolderStep>(wizard.Step);
+		}
+	}
 }

@@ -29,16 +29,17 @@ namespace FileRecovery.Classes
 		        while(rk!=null)
 				{	
 					string type2 = rk.GetValue("") as string;
+					rk.Close();
 					if(type2==null)
 					{
 						return ext;
 					}
-					rk.Close();
 					rk=Registry.ClassesRoot.OpenSubKey(type2);
 					if(rk==null)
 					{
 						return type2;
 					}
+					ext=type2;
 				}
 			}
         	// Also reached when the extension has no key at all.

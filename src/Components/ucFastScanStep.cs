@@ -131,9 +131,10 @@ namespace FileRecovery.Components
 
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Advance only when at least one deleted file was found and the user did not stop.
-            // Otherwise go back, and show the message only when not canceled.
-            if (Items.Count > 0 && !isCanceled)
+            // Advance only when at least one deleted file was found, no partition failed to read
+            // and the user did not stop. Otherwise go back, and show the error or the message only
+            // when not canceled.
+            if (e.Error == null && Items.Count > 0 && !isCanceled)
             {
                 BtnsEnableChange(false, true);
 
@@ -152,7 +153,12 @@ namespace FileRecovery.Components
             else
             {
                 BtnsEnableChange(true, false);
-                if (!isCanceled)
+                timer.Stop();
+                if (!isCanceled && e.Error != null)
+                {
+                    MessageBox.Show(this.FindForm(), e.Error.Message, StringTranslator.Translate("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                else if (!isCanceled)
                 {
                     MessageBox.Show(this.FindForm(), StringTranslator.Translate("Could not find the deleted files or File System is not supported."));
                 }

@@ -108,14 +108,21 @@ namespace FileRecovery.Components
         }
 
         /// <summary>
-        /// Always moves on, whether the run finished, was stopped or hit trial expiry. The manual
-        /// tick shows the last counts.
+        /// Moves on whether the run finished, was stopped or hit trial expiry; a run that failed
+        /// shows its error and goes back to the target folder. The manual tick shows the last
+        /// counts.
         /// </summary>
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             BtnsEnableChange(false, true);
             timer.Stop();
             timer_Tick(null, null);
+            if (e.Error != null)
+            {
+                MessageBox.Show(this.FindForm(), e.Error.Message, StringTranslator.Translate("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                GetWizard().Back();
+                return;
+            }
             GetWizard().Next();
         }
 

@@ -31,6 +31,9 @@ namespace Helper
 		    }
 		    Icon myIcon = Icon.FromHandle(shinfo.hIcon);
 		    Bitmap ol = myIcon.ToBitmap();
+		    // The bitmap is a copy; the icon and the shell's handle are released here.
+		    myIcon.Dispose();
+		    Windows32.DestroyIcon(shinfo.hIcon);
 		    return ol;
 		}
         public void CreateIcoList()
@@ -73,8 +76,11 @@ namespace Helper
 								try{
 									// Replaces the class name with that class's own default value;
 									// if the lookup throws, the class name stays.
-									string kk=fd.Description=Registry.ClassesRoot.OpenSubKey(fd.Description,false).GetValue("").ToString();
-									if(kk.Length>0)fd.Description=kk;
+									using(RegistryKey ck=Registry.ClassesRoot.OpenSubKey(fd.Description,false))
+									{
+										string kk=fd.Description=ck.GetValue("").ToString();
+										if(kk.Length>0)fd.Description=kk;
+									}
 								}catch{}
 			                    continue;
 			                case "PerceivedType":
@@ -92,6 +98,7 @@ namespace Helper
 								continue;
 			            }
 					}
+					rk.Close();
 					
 					try{
 					// Adds the icon to the shared list; failure leaves the default image.

@@ -232,7 +232,7 @@ namespace FileRecovery.Components.DriveMap
 					dp - 1,
 					ld.Rectangle.Height);
 				// The shading is filled before the border and text so both stay on top.
-				g.FillRectangle(new TextureBrush(Resources.data_bg, WrapMode.Tile), rect);
+				g.FillRectangle(backgroundDataBrush, rect);
 				
 				// draw border
 				g.DrawRectangle(b, ld.Rectangle);
@@ -251,6 +251,16 @@ namespace FileRecovery.Components.DriveMap
 		{
 			if (disposing && components != null)
 				components.Dispose();
+			if (disposing)
+			{
+				borderPen.Dispose();
+				borderActivePen.Dispose();
+				backgroundBrush.Dispose();
+				backgroundDataBrush.Dispose();
+				backgroundActiveBrush.Dispose();
+				backgroundActiveDataBrush.Dispose();
+				textFont.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 
