@@ -154,13 +154,12 @@ namespace FileRecovery.Components
             {
                 BtnsEnableChange(true, false);
                 timer.Stop();
-                if (!isCanceled && e.Error != null)
+                if (!isCanceled)
                 {
-                    MessageBox.Show(this.FindForm(), e.Error.Message, StringTranslator.Translate("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
-                else if (!isCanceled)
-                {
-                    MessageBox.Show(this.FindForm(), StringTranslator.Translate("Could not find the deleted files or File System is not supported."));
+                    if (e.Error != null)
+                        MessageBox.Show(this.FindForm(), e.Error.Message, StringTranslator.Translate("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    else
+                        MessageBox.Show(this.FindForm(), StringTranslator.Translate("Could not find the deleted files or File System is not supported."));
                 }
                 GetWizard().Back();
             }
