@@ -65,11 +65,9 @@ namespace FileRecovery.Classes
         {
             //параметры
             BytesPerSector = BitConverter.ToUInt16(bytes, 11);
-            // Reads a UTF-16 char at 13 and keeps its low byte, which on little-endian is the
-            // single byte at offset 13; the same holds for offset 16.
-            SectorsInCluster = (byte)BitConverter.ToChar(bytes, 13);
+            SectorsInCluster = bytes[13];
             BPB_ResvdSecCnt = BitConverter.ToUInt16(bytes, 14);
-            BPB_NumFATs = (byte)BitConverter.ToChar(bytes, 16);
+            BPB_NumFATs = bytes[16];
             BPB_RootEntCnt = BitConverter.ToUInt16(bytes, 17);
             BPB_TotSec16 = BitConverter.ToUInt16(bytes, 19);
             BPB_TotSec32 = BitConverter.ToUInt32(bytes, 32);
@@ -258,7 +256,7 @@ namespace FileRecovery.Classes
             var name = encoding.GetString(bytes, 0, 11);
             fatEntity.Name = name.Trim();
 
-            fatEntity.Attribute = (FileRecovery.Enums.Attributes)(byte)BitConverter.ToChar(bytes, 11);
+            fatEntity.Attribute = (FileRecovery.Enums.Attributes)bytes[11];
             // A short name that is not a directory and has an extension is split into its 8-char
             // base and its extension of up to 3 chars, with a dot.
             if (((byte)fatEntity.Attribute & 0x10) == 0 && name.Substring(8).Trim().Length > 0)
@@ -309,7 +307,7 @@ namespace FileRecovery.Classes
                 Name = Name.Substring(0, Name.IndexOf('\0')).Trim();
 
             fatEntity.Name = Name.Trim();
-            fatEntity.Attribute = (FileRecovery.Enums.Attributes)(byte)BitConverter.ToChar(bytes, 11);
+            fatEntity.Attribute = (FileRecovery.Enums.Attributes)bytes[11];
             fatEntity.DIR_FstClusLO = BitConverter.ToUInt16(bytes, 26);
             fatEntity.DIR_FstClusHI = BitConverter.ToUInt16(bytes, 20);
             fatEntity.DateCreated = FatEntity.GetDateTime(BitConverter.ToUInt16(bytes, 16), BitConverter.ToUInt16(bytes, 14));

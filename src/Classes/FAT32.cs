@@ -103,14 +103,14 @@ namespace FileRecovery.Classes
         {
             //Инциализация параметра                        
             BytesPerSector = BitConverter.ToUInt16(bytes, 11); // 11, 2 байта Количество байт в секторе
-            SectorsInCluster = (byte)BitConverter.ToChar(bytes, 13); // 13, 1 байт Количество секторов в кластере           
-            BPB_ResvdSecCnt = (UInt16)BitConverter.ToUInt16(bytes, 14); // количество зарезервированных секторов            
-            BPB_NumFATs = (byte)BitConverter.ToChar(bytes, 16);     //Количество FAT-таблиц         
-            BPB_RootEntCnt = (UInt16)BitConverter.ToUInt16(bytes, 17);//Содержит количество элементов в корневом каталоге
-            BPB_TotSec16 = (UInt16)BitConverter.ToUInt16(bytes, 19); //Если значение равно 0, читаем байты по смещению 32
-            BPB_TotSec32 = (UInt32)BitConverter.ToUInt32(bytes, 32); //общее количество секторов, содержащих данные (32бита)
-            BPB_FATSz16 = (UInt16)BitConverter.ToUInt16(bytes, 22); //ecли =0 значит это FAT32            
-            BPB_FATSz32 = (UInt32)BitConverter.ToUInt32(bytes, 36);
+            SectorsInCluster = bytes[13]; // 13, 1 байт Количество секторов в кластере           
+            BPB_ResvdSecCnt = BitConverter.ToUInt16(bytes, 14); // количество зарезервированных секторов            
+            BPB_NumFATs = bytes[16];     //Количество FAT-таблиц         
+            BPB_RootEntCnt = BitConverter.ToUInt16(bytes, 17);//Содержит количество элементов в корневом каталоге
+            BPB_TotSec16 = BitConverter.ToUInt16(bytes, 19); //Если значение равно 0, читаем байты по смещению 32
+            BPB_TotSec32 = BitConverter.ToUInt32(bytes, 32); //общее количество секторов, содержащих данные (32бита)
+            BPB_FATSz16 = BitConverter.ToUInt16(bytes, 22); //ecли =0 значит это FAT32            
+            BPB_FATSz32 = BitConverter.ToUInt32(bytes, 36);
 
             if (BytesPerSector == 0 || SectorsInCluster == 0)
             {
@@ -192,7 +192,7 @@ namespace FileRecovery.Classes
                     for (int bitIndex = 0; bitIndex < BytesPerSector; bitIndex += 2)
                     {
                         FatTmp16 = BitConverter.ToUInt16(sector, bitIndex);
-                        this.FatClusters[ClusterIndex] = (uint)FatTmp16;
+                        this.FatClusters[ClusterIndex] = FatTmp16;
                         ClusterIndex++;
                     }
                 }
@@ -295,7 +295,7 @@ namespace FileRecovery.Classes
             #endregion
             //получено из таблицы http://forensicswiki.org/wiki/FAT - Byte 11
             //https://ru.wikipedia.org/wiki/Файловая_система_FAT
-            Result.Attribute = (Attributes)(byte)BitConverter.ToChar(bytes, 11);
+            Result.Attribute = (Attributes)bytes[11];
             //если не папка то выделяем расширение для файла
 
             if ((byte)(Result.Attribute & Attributes.ATTR_DIRECTORY) == 0)
@@ -307,8 +307,8 @@ namespace FileRecovery.Classes
             }
 
 
-            Result.DIR_FstClusLO = (ushort)BitConverter.ToUInt16(bytes, 26);
-            Result.DIR_FstClusHI = (ushort)BitConverter.ToUInt16(bytes, 20);
+            Result.DIR_FstClusLO = BitConverter.ToUInt16(bytes, 26);
+            Result.DIR_FstClusHI = BitConverter.ToUInt16(bytes, 20);
 
             Result.DateCreated = FatEntity.GetDateTime(BitConverter.ToUInt16(bytes, 16), BitConverter.ToUInt16(bytes, 14));
 
@@ -351,10 +351,10 @@ namespace FileRecovery.Classes
             Result.Name = Name.Trim();
 
             //Байт 11 байт (00х08) 11	1 байт Байт атрибутов (см. ниже): 0x01  файл «Только для чтения» (англ. Read Only),  0x08 Имени диска.  0x20 Архивный
-            Result.Attribute = (Attributes)(byte)BitConverter.ToChar(bytes, 11);
+            Result.Attribute = (Attributes)bytes[11];
 
-            Result.DIR_FstClusLO = (ushort)BitConverter.ToUInt16(bytes, 26);
-            Result.DIR_FstClusHI = (ushort)BitConverter.ToUInt16(bytes, 20);
+            Result.DIR_FstClusLO = BitConverter.ToUInt16(bytes, 26);
+            Result.DIR_FstClusHI = BitConverter.ToUInt16(bytes, 20);
 
             Result.DateCreated = FatEntity.GetDateTime(BitConverter.ToUInt16(bytes, 16), BitConverter.ToUInt16(bytes, 14));
 

@@ -353,7 +353,7 @@ namespace FileRecovery.Classes
         internal override void Init(byte[] bytes)
         {
             this.BytesPerSector = BitConverter.ToUInt16(bytes, 0x0B);
-            this.SectorsInCluster = (byte)BitConverter.ToChar(bytes, 0x0D);
+            this.SectorsInCluster = bytes[0x0D];
             this.ReservedSectors = BitConverter.ToUInt16(bytes, 0x0E);
             this.SectorsPerTrack = BitConverter.ToUInt16(bytes, 0x18);
             this.NumberOfHeads = BitConverter.ToUInt16(bytes, 0x1A);
@@ -382,13 +382,13 @@ namespace FileRecovery.Classes
             byte[] bytes = TI.Bytes;
             int counter = 0;
 
-            if (bytes[offset + 0] == (int)'F')
+            if (bytes[offset + 0] == 'F')
                 counter++;
-            if (bytes[offset + 1] == (int)'I')
+            if (bytes[offset + 1] == 'I')
                 counter++;
-            if (bytes[offset + 2] == (int)'L')
+            if (bytes[offset + 2] == 'L')
                 counter++;
-            if (bytes[offset + 3] == (int)'E')
+            if (bytes[offset + 3] == 'E')
                 counter++;
 
             if (counter > 3)
@@ -490,7 +490,7 @@ namespace FileRecovery.Classes
                                 temp.DataRuns = this.ProcessDataRuns(bytes, (uint)(offset_attr + Attrib.OffsetDataRuns));
                                 temp.Size = BitConverter.ToInt64(bytes, (int)(offset_attr + 48));
                                 if (((temp.Size > 10000000000) && (bytes[offset_attr + 52] == 0)) || (temp.Size < 0))
-                                    temp.Size = (uint)BitConverter.ToUInt32(bytes, (int)(offset_attr + 48));
+                                    temp.Size = BitConverter.ToUInt32(bytes, (int)(offset_attr + 48));
                                 if (temp.DataRuns.Count > 0)
                                     temp.FirstFileSector = (ulong)temp.DataRuns[0].StartCluster * this.SectorsInCluster;
 
@@ -629,7 +629,7 @@ namespace FileRecovery.Classes
                 return clusters;
             // Records lie at multiples of 1024 in the buffer; the runs end with their record.
             uint recordEnd = offset / 1024 * 1024 + 1024;
-            byte FirstByte = (byte)BitConverter.ToChar(bytes, (int)offset);
+            byte FirstByte = bytes[offset];
             byte sizebyte = 0;
             byte offsetbyte = 0;
             UInt64 clust = 0;
@@ -652,7 +652,7 @@ namespace FileRecovery.Classes
                 clusters.Add(new DataRun() { Length = (uint)clust, StartCluster = (uint)clusoffs });
                 if (offset >= recordEnd)
                     break;
-                FirstByte = (byte)BitConverter.ToChar(bytes, (int)offset);
+                FirstByte = bytes[offset];
             }
             return clusters;
         }
@@ -665,8 +665,8 @@ namespace FileRecovery.Classes
                 return;
             FI.ParentDirectoryID = BitConverter.ToUInt64(bytes, (int)offset);
 
-            byte ucFileNameLenUni = (byte)BitConverter.ToChar(bytes, (int)offset + 64);
-            byte ucFileNameSpaceID = (byte)BitConverter.ToChar(bytes, (int)offset + 65);
+            byte ucFileNameLenUni = bytes[offset + 64];
+            byte ucFileNameSpaceID = bytes[offset + 65];
             if ((long)offset + 66 + ucFileNameLenUni * 2 > bytes.Length)
                 return;
 
