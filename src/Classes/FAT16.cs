@@ -599,14 +599,13 @@ namespace FileRecovery.Classes
                 Root.Name = rootName;
                 Root.FileReference = FileEntryRoot_Files;
                 Root.ParentDirectoryID = 0;
-                var RootItem = Root;
-                if (!result.ContainsKey(RootItem.FileReference))
+                if (!result.ContainsKey(Root.FileReference))
                 {
-                    result.Add(RootItem.FileReference, RootItem);
+                    result.Add(Root.FileReference, Root);
                 }
 
                 // Starts at the root sector; on FAT16 this gives cluster 0 for the root walk.
-                var dirsProcessed = ProcessFATDirectories(RootDirectorySector, ref StartNumber, RootItem);
+                var dirsProcessed = ProcessFATDirectories(RootDirectorySector, ref StartNumber, Root);
                 foreach (FileSystemElement FSI in dirsProcessed.Values)
                 {
                     // Maps each element's first sector to its number; later elements with the same
@@ -626,10 +625,9 @@ namespace FileRecovery.Classes
                 LostFiles.Name = "Lost Files";
                 LostFiles.FileReference = FileEntryRoot_LostFiles;
                 LostFiles.ParentDirectoryID = 0;
-                var LostFilesItem = LostFiles;
-                if (!result.ContainsKey(LostFilesItem.FileReference))
+                if (!result.ContainsKey(LostFiles.FileReference))
                 {
-                    result.Add(LostFilesItem.FileReference, LostFilesItem);
+                    result.Add(LostFiles.FileReference, LostFiles);
                 }
             }
 

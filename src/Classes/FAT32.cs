@@ -647,24 +647,23 @@ namespace FileRecovery.Classes
         public override Dictionary<ulong, FileSystemElement> GetFiles(string rootName = "Root")
         {
             ulong StartNumber = FileEntryStartNumber; 
-            RootDirectoryID = 1;  
+            RootDirectoryID = FileEntryRoot_Files;  
             ProcessedClusters.Clear();
             Dictionary<ulong, FileSystemElement> Result = new Dictionary<ulong, FileSystemElement>();
             lock (Result)
             {
                 FileSystemElement Root = new FileSystemElement();
                 Root.Name = rootName;
-                Root.FileReference = 1UL;
+                Root.FileReference = FileEntryRoot_Files;
                 Root.ParentDirectoryID = 0;
 
-                FileSystemElement RootFolder = Root;
-                if (!Result.ContainsKey(RootFolder.FileReference))
+                if (!Result.ContainsKey(Root.FileReference))
                 {
-                    Result.Add(RootFolder.FileReference, RootFolder);
+                    Result.Add(Root.FileReference, Root);
                 }
 
-                Dictionary<ulong, FileSystemElement> Files2 = this.ProcessFATDirectories(RootDirectorySector, ref StartNumber, RootFolder);
-                foreach (FileSystemElement item in Files2.Values)
+                Dictionary<ulong, FileSystemElement> RootFiles = this.ProcessFATDirectories(RootDirectorySector, ref StartNumber, Root);
+                foreach (FileSystemElement item in RootFiles.Values)
                 {
                     FileSectors[item.FirstFileSector] = item.FileReference;
                     if (!Result.ContainsKey(item.FileReference))
@@ -677,17 +676,14 @@ namespace FileRecovery.Classes
                         break;
                     }
                 }
-                FileSystemElement
+                FileSystemElement LostFiles = new FileSystemElement();
+                LostFiles.Name = "Lost Files";
+                LostFiles.FileReference = FileEntryRoot_LostFiles;
+                LostFiles.ParentDirectoryID = 0;
 
-                    Root1 = new FileSystemElement();
-                Root1.Name = "Lost Files";
-                Root1.FileReference = 2;
-                Root1.ParentDirectoryID = 0;
-
-                FileSystemElement RootFolder1 = Root1;
-                if (!Result.ContainsKey(RootFolder1.FileReference))
+                if (!Result.ContainsKey(LostFiles.FileReference))
                 {
-                    Result.Add(RootFolder1.FileReference, RootFolder1);
+                    Result.Add(LostFiles.FileReference, LostFiles);
                 }
             }
             return Files = Result;

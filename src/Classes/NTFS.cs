@@ -205,7 +205,7 @@ namespace FileRecovery.Classes
             }
             var fsRoot = new FileSystemElement();
             fsRoot.Name = @"";
-            fsRoot.FileReference = 1;
+            fsRoot.FileReference = FileEntryRoot_Files;
             fsRoot.ParentDirectoryID = 0;
             fsRoot.FilesInFolder++;
             fsRoot.FilesInFolder++;
@@ -218,7 +218,7 @@ namespace FileRecovery.Classes
 
             var LostFilesRoot = new FileSystemElement();
             LostFilesRoot.Name = @"Lost Files";
-            LostFilesRoot.FileReference = 2;
+            LostFilesRoot.FileReference = FileEntryRoot_LostFiles;
             LostFilesRoot.ParentDirectoryID = 0;
             Files.Add(LostFilesRoot.FileReference, LostFilesRoot);
             
@@ -246,7 +246,7 @@ namespace FileRecovery.Classes
                             var fsUnknown = new FileSystemElement();
                             fsUnknown.Name = (fpr > 0) ? "D"+fpr.ToString() : @"Unknown";
                             fsUnknown.FileReference = fpr;
-                            fsUnknown.ParentDirectoryID = 2;
+                            fsUnknown.ParentDirectoryID = FileEntryRoot_LostFiles;
                             content.Add(fsUnknown.FileReference, fsUnknown);
                             LostFilesRoot.FilesInFolder++;
                         }
