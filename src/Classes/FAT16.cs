@@ -96,9 +96,8 @@ namespace FileRecovery.Classes
             // Checked before the subtraction below, which is unsigned and would wrap round.
             if (FirstDataSector > TotalSects)
                 throw new InvalidDataException("The boot sector specifies an invalid volume layout.");
-            // This local hides the DataSec property, which is left unset.
-            UInt64 DataSec = TotalSects - (BPB_ResvdSecCnt + (BPB_NumFATs * FATSz) + RootDirSectors);
-            CountOfClusters = DataSec / SectorsInCluster;
+            UInt64 DataSectors = TotalSects - (BPB_ResvdSecCnt + (BPB_NumFATs * FATSz) + RootDirSectors);
+            CountOfClusters = DataSectors / SectorsInCluster;
 
             // The type is chosen by cluster count alone, with limits 4085 and 65525; FAT12 sets no
             // root or cluster sector.
@@ -142,7 +141,7 @@ namespace FileRecovery.Classes
         public void ReadFatClusters(long offset)
         {
             byte[] bytes;
-            uint nn = 0;
+            uint clusterIndex = 0;
             UInt16 cluster = 0;
 
             // Loops once per FAT sector; only FAT16 entries are stored, so FAT12 and FAT32 leave
@@ -153,13 +152,13 @@ namespace FileRecovery.Classes
 
                 if (FATType == FileRecovery.Enums.FileSystemTypes.FAT16)
                 {
-                    // Two bytes per entry; nn is the cluster number, so the map covers the whole
-                    // first FAT in order.
+                    // Two bytes per entry; clusterIndex is the cluster number, so the map covers
+                    // the whole first FAT in order.
                     for (var j = 0; j < BytesPerSector && j + 2 <= bytes.Length; j += 2)
                     {
                         cluster = BitConverter.ToUInt16(bytes, j);
-                        FatClusters[nn] = cluster;
-                        nn++;
+                        FatClusters[clusterIndex] = cluster;
+                        clusterIndex++;
                     }
                 }
             }

@@ -189,18 +189,18 @@ namespace FileRecovery.Classes
                 sector = FileSystem.ReadSector(this.Pointer, BytesPerSector, Offset + ((long)BPB_ResvdSecCnt + index) * BytesPerSector);                
                 if (this.FATType == FileSystemTypes.FAT16)
                 {
-                    for (int bitIndex = 0; bitIndex < BytesPerSector; bitIndex += 2)
+                    for (int byteIndex = 0; byteIndex < BytesPerSector; byteIndex += 2)
                     {
-                        FatTmp16 = BitConverter.ToUInt16(sector, bitIndex);
+                        FatTmp16 = BitConverter.ToUInt16(sector, byteIndex);
                         this.FatClusters[ClusterIndex] = FatTmp16;
                         ClusterIndex++;
                     }
                 }
                 if (this.FATType == FileSystemTypes.FAT32)
                 {
-                    for (int bitIndex = 0; bitIndex < BytesPerSector; bitIndex += 4)
+                    for (int byteIndex = 0; byteIndex < BytesPerSector; byteIndex += 4)
                     {
-                        FatCluster32 = BitConverter.ToUInt32(sector, bitIndex);
+                        FatCluster32 = BitConverter.ToUInt32(sector, byteIndex);
 
                         //выравнивание ... магия какая-то
                         FatCluster32 = (FatCluster32 << 4);
@@ -424,9 +424,9 @@ namespace FileRecovery.Classes
                     ProcessedClusters.Add(CurrCluster);
                     bool RootArea = FATType == FileSystemTypes.FAT16 && CurrCluster == 0;
                     ulong FirstSectorOfCluster = RootArea ? RootDirectorySector : FirstClusterSector + (ulong)CurrCluster * (ulong)SectorsInCluster;
-                    byte[] bytes1 = FileSystem.ReadSector(this.Pointer, (long)(RootArea ? RootDirSectors : SectorsInCluster) * BytesPerSector, this.Offset + (long)FirstSectorOfCluster * BytesPerSector);
+                    byte[] clusterBytes = FileSystem.ReadSector(this.Pointer, (long)(RootArea ? RootDirSectors : SectorsInCluster) * BytesPerSector, this.Offset + (long)FirstSectorOfCluster * BytesPerSector);
                     //каждый по 32 байта                                        
-                    for (int sectorData = 0; sectorData < bytes1.Length; sectorData += 32)
+                    for (int sectorData = 0; sectorData < clusterBytes.Length; sectorData += 32)
                     {
                         FatEntity NewItem = null;
                         try
@@ -434,7 +434,7 @@ namespace FileRecovery.Classes
                             #region Обработка элемента в секторе
 
                             byte[] bytes = new byte[32];
-                            Buffer.BlockCopy(bytes1, sectorData, bytes, 0, 32);
+                            Buffer.BlockCopy(clusterBytes, sectorData, bytes, 0, 32);
                             if (bytes[0] == 0x2E) //.
                             {
                                 continue;
@@ -468,16 +468,16 @@ namespace FileRecovery.Classes
 
                                 byte[] bytesForward = new byte[32];
                                 sectorData += 32;
-                                if (sectorData == bytes1.Length)
+                                if (sectorData == clusterBytes.Length)
                                 {
                                     clsIndex++;
                                     CurrCluster = Clusters[clsIndex];
                                     ProcessedClusters.Add(CurrCluster);
                                     FirstSectorOfCluster = FirstClusterSector + CurrCluster * (ulong)SectorsInCluster;
-                                    bytes1 = FileSystem.ReadSector(this.Pointer, (long)SectorsInCluster * BytesPerSector, this.Offset + (long)FirstSectorOfCluster * BytesPerSector);
+                                    clusterBytes = FileSystem.ReadSector(this.Pointer, (long)SectorsInCluster * BytesPerSector, this.Offset + (long)FirstSectorOfCluster * BytesPerSector);
                                     sectorData = 0;
                                 }
-                                Buffer.BlockCopy(bytes1, sectorData, bytesForward, 0, 32);
+                                Buffer.BlockCopy(clusterBytes, sectorData, bytesForward, 0, 32);
                                 attribute = (Attributes)bytesForward[11];
                                 bytes = bytesForward;
                             }
@@ -520,9 +520,9 @@ namespace FileRecovery.Classes
                 {
                     if (((byte)item.Attribute & (byte)Attributes.ATTR_DIRECTORY) != 0 && (!item.IsDeleted))
                     {
-                        uint DIR_FstClusLO1 = ((uint)item.DIR_FstClusHI << 16) + item.DIR_FstClusLO;
-                        ulong FirstFileSector1 = FirstClusterSector + (ulong)DIR_FstClusLO1 * (ulong)SectorsInCluster;
-                        FLFilesSectors.Add(FirstFileSector1);
+                        uint DIR_FstClus = ((uint)item.DIR_FstClusHI << 16) + item.DIR_FstClusLO;
+                        ulong FirstFileSector = FirstClusterSector + (ulong)DIR_FstClus * (ulong)SectorsInCluster;
+                        FLFilesSectors.Add(FirstFileSector);
                     }
                 }
 
@@ -570,9 +570,9 @@ namespace FileRecovery.Classes
                                 else
                                 {
                                     Dictionary<ulong, FileSystemElement> Files = ProcessFATDirectories(FirstFileSector, ref StartNumber, FI);
-                                    foreach (var item1 in Files)
+                                    foreach (var file in Files)
                                     {
-                                        Result.Add(item1.Key, item1.Value);
+                                        Result.Add(file.Key, file.Value);
                                     }
                                 }
                             }
@@ -580,9 +580,9 @@ namespace FileRecovery.Classes
                             {
 
                                 Dictionary<ulong, FileSystemElement> Files = ProcessFATDirectories(FirstClusterSector + (ulong)(item.DIR_FstClusLO * SectorsInCluster), ref StartNumber, FI);
-                                foreach (var item1 in Files)
+                                foreach (var file in Files)
                                 {
-                                    Result.Add(item1.Key, item1.Value);
+                                    Result.Add(file.Key, file.Value);
                                 }
                             }
 
@@ -701,10 +701,10 @@ namespace FileRecovery.Classes
                 }
 
                 List<uint> Clusters = FI.GetClusterChain();
-                int SizeOfCopiedBytes = (int)(SectorsInCluster * BytesPerSector); //для хвоста
-                if (Clusters.Count == 1 && FI.Size > SizeOfCopiedBytes)
+                int ClusterSize = (int)(SectorsInCluster * BytesPerSector); //для хвоста
+                if (Clusters.Count == 1 && FI.Size > ClusterSize)
                 {
-                    int NumberClusters = (int)Math.Ceiling((double)FI.Size / SizeOfCopiedBytes);
+                    int NumberClusters = (int)Math.Ceiling((double)FI.Size / ClusterSize);
                     for (uint i = 1; i < NumberClusters + 1; i++)
                     {
                         Clusters.Add(Clusters[0] + i);
@@ -714,15 +714,15 @@ namespace FileRecovery.Classes
                 {
                     long bytesWrited = 0;
 
-                    foreach (uint SectorID in Clusters)
+                    foreach (uint Cluster in Clusters)
                     {
 
-                        if (SectorID == 0)
+                        if (Cluster == 0)
                         {
                             break;
                         }
 
-                        ulong FirstSectorOfCluster = FirstClusterSector + (ulong)SectorID * (ulong)SectorsInCluster;
+                        ulong FirstSectorOfCluster = FirstClusterSector + (ulong)Cluster * (ulong)SectorsInCluster;
                         for (int i = 0; i < SectorsInCluster; i++)
                         {
                             var toRead = (int)BytesPerSector;

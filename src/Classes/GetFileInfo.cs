@@ -28,18 +28,18 @@ namespace FileRecovery.Classes
 		    {
 		        while(rk!=null)
 				{	
-					string type2 = rk.GetValue("") as string;
+					string type = rk.GetValue("") as string;
 					rk.Close();
-					if(type2==null)
+					if(type==null)
 					{
 						return ext;
 					}
-					rk=Registry.ClassesRoot.OpenSubKey(type2);
+					rk=Registry.ClassesRoot.OpenSubKey(type);
 					if(rk==null)
 					{
-						return type2;
+						return type;
 					}
-					ext=type2;
+					ext=type;
 				}
 			}
         	// Also reached when the extension has no key at all.

@@ -142,7 +142,7 @@ namespace FileRecovery.Classes
 
             UInt32 threadNumber = 0;
             ulong clusterCount = 0;
-            ulong startCluster = 0;
+            ulong startByte = 0, endByte = 0;
             UInt64 MpByte = this.SectorsInCluster * this.BytesPerSector * (2 << 7);
             UInt64 LastMpByte = MpByte;
 
@@ -157,12 +157,12 @@ namespace FileRecovery.Classes
                 FI.DataRuns[0].Length = (uint)FI.Size/SectorsInCluster/BytesPerSector;
             foreach (var drRun in FI.DataRuns)
             {
-                startCluster = (ulong)drRun.StartCluster * this.SectorsInCluster * this.BytesPerSector;
-                clusterCount = (ulong)(drRun.StartCluster + (drRun.Length)) * this.SectorsInCluster * this.BytesPerSector;
-                for (ulong Map = startCluster; Map < clusterCount; Map += MpByte)
+                startByte = (ulong)drRun.StartCluster * this.SectorsInCluster * this.BytesPerSector;
+                endByte = (ulong)(drRun.StartCluster + (drRun.Length)) * this.SectorsInCluster * this.BytesPerSector;
+                for (ulong Map = startByte; Map < endByte; Map += MpByte)
                 {   
-                    if ((Map + MpByte) > clusterCount)
-                        LastMpByte = clusterCount - Map;
+                    if ((Map + MpByte) > endByte)
+                        LastMpByte = endByte - Map;
                     else
                         LastMpByte = MpByte;
 
@@ -297,7 +297,7 @@ namespace FileRecovery.Classes
                     {
                         if (cluster == 0)
                             break;
-                        ulong startcluster = cluster * this.SectorsInCluster;
+                        ulong startSector = cluster * this.SectorsInCluster;
 
                         for (int index = 0; index < this.SectorsInCluster; index++)
                         {
@@ -305,7 +305,7 @@ namespace FileRecovery.Classes
                             if (Writed + bytesCount > FI.Size)
                                 bytesCount = (int)(FI.Size - Writed);
 
-                            temp = FileSystem.ReadSector(Pointer, this.BytesPerSector, Offset + ((long)startcluster + index) * this.BytesPerSector);
+                            temp = FileSystem.ReadSector(Pointer, this.BytesPerSector, Offset + ((long)startSector + index) * this.BytesPerSector);
                             writer.Write(temp, 0, bytesCount);
                             Writed += this.BytesPerSector;
 
@@ -458,7 +458,7 @@ namespace FileRecovery.Classes
                     Attrib.FullLength = BitConverter.ToUInt32(bytes, (int)(offset_attr + 4));
                     Attrib.NonResFlag = bytes[(int)offset_attr + 8];
                     Attrib.NameLength = bytes[(int)offset_attr + 9];
-                    Attrib.AttribyteLen = BitConverter.ToUInt32(bytes, (int)(offset_attr + 16));
+                    Attrib.AttributeLength = BitConverter.ToUInt32(bytes, (int)(offset_attr + 16));
                     Attrib.AttributeOffset = BitConverter.ToUInt16(bytes, (int)(offset_attr + 20));
 
                     long attrEnd = offset_attr + Attrib.FullLength;
@@ -504,7 +504,7 @@ namespace FileRecovery.Classes
                             }
                             else
                             {
-                                temp.Size = Attrib.AttribyteLen;
+                                temp.Size = Attrib.AttributeLength;
                                 
                                 // If RESIDENT attribute, store here MFT start position 
                                 // where in DataRuns - cluster where it is 
@@ -630,8 +630,8 @@ namespace FileRecovery.Classes
             // Records lie at multiples of 1024 in the buffer; the runs end with their record.
             uint recordEnd = offset / 1024 * 1024 + 1024;
             byte FirstByte = bytes[offset];
-            byte sizebyte = 0;
-            byte offsetbyte = 0;
+            byte offsetFieldSize = 0;
+            byte lengthFieldSize = 0;
             UInt64 clust = 0;
             Int64 clusoffs = 0;
             Int64 Save_LCN = 0;
@@ -639,13 +639,13 @@ namespace FileRecovery.Classes
             while (FirstByte != 0)
             {
                 // Get size bytes of runlength and offset
-                sizebyte = (byte)(FirstByte >> 4);
-                offsetbyte = (byte)((byte)(FirstByte << 4) >> 4);
-                if ((long)offset + 1 + offsetbyte + sizebyte + 2 > bytes.Length)
+                offsetFieldSize = (byte)(FirstByte >> 4);
+                lengthFieldSize = (byte)((byte)(FirstByte << 4) >> 4);
+                if ((long)offset + 1 + lengthFieldSize + offsetFieldSize + 2 > bytes.Length)
                     break;
-                clust = GetNumFixedSize(bytes, ++offset, offsetbyte);     //clusters count
-                clusoffs = GetNumFixedSizeNeg(bytes, offset + offsetbyte, sizebyte);
-                offset += (uint)sizebyte + (uint)offsetbyte;
+                clust = GetNumFixedSize(bytes, ++offset, lengthFieldSize);     //clusters count
+                clusoffs = GetNumFixedSizeNeg(bytes, offset + lengthFieldSize, offsetFieldSize);
+                offset += (uint)offsetFieldSize + (uint)lengthFieldSize;
                 if (Save_LCN != 0)
                     clusoffs += Save_LCN;
                 Save_LCN = clusoffs;
@@ -719,7 +719,7 @@ namespace FileRecovery.Classes
         public UInt16 NameOffset;
         public uint Flags;
         public uint ID;
-        public uint AttribyteLen;
+        public uint AttributeLength;
         public UInt16 AttributeOffset;
         public UInt32 OffsetDataRuns;
     }

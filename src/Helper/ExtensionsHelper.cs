@@ -30,11 +30,11 @@ namespace Helper
 		        return null;
 		    }
 		    Icon myIcon = Icon.FromHandle(shinfo.hIcon);
-		    Bitmap ol = myIcon.ToBitmap();
+		    Bitmap bitmap = myIcon.ToBitmap();
 		    // The bitmap is a copy; the icon and the shell's handle are released here.
 		    myIcon.Dispose();
 		    Windows32.DestroyIcon(shinfo.hIcon);
-		    return ol;
+		    return bitmap;
 		}
         public void CreateIcoList()
 		{
