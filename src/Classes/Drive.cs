@@ -70,9 +70,6 @@ namespace FileRecovery.Classes
             }
             else if (this is LogicalDrive)
             {
-                // The local Parent shadows the property; it is the same value read through the
-                // LogicalDrive cast.
-                var Parent = (this as LogicalDrive).Parent;
                 if (Parent != null && Parent is PartitionDrive)
                 {
                     Drives.Add(Parent as PartitionDrive);

@@ -124,26 +124,13 @@ namespace FileRecovery.Classes
         /// <returns></returns>
         private static FileSystem GetFileSystemInternal(byte[] bytes, long offset, IntPtr pointer)
         {
-            var start = 0x03;
-            var ch1 = new byte[8];
-            for (var i = 0; i < ch1.Length; i++)
+            var start = 0x52;
+            var stampBytes = new byte[8];
+            for (var i = 0; i < stampBytes.Length; i++)
             {
-                var l = start + i;
-                ch1[i] = bytes[l];
+                stampBytes[i] = bytes[start + i];
             }
-            // This first stamp is overwritten before it is tested, so the 8 bytes at 0x03 take no
-            // part in the decision.
-            var stamp = System.Text.Encoding.ASCII.GetString(ch1);
-            stamp = stamp.Trim();
-
-            start = 0x52;
-            ch1 = new byte[8];
-            for (var i = 0; i < ch1.Length; i++)
-            {
-                var l = start + i;
-                ch1[i] = bytes[l];
-            }
-            stamp = System.Text.Encoding.ASCII.GetString(ch1);
+            var stamp = System.Text.Encoding.ASCII.GetString(stampBytes);
             stamp = stamp.Trim();
 
             // The FAT32 stamp at 0x52 is checked before the FAT16 stamp at 0x36, so a volume
@@ -160,13 +147,12 @@ namespace FileRecovery.Classes
             }
 
             start = 0x36;
-            ch1 = new byte[8];
-            for (var i = 0; i < ch1.Length; i++)
+            stampBytes = new byte[8];
+            for (var i = 0; i < stampBytes.Length; i++)
             {
-                var l = start + i;
-                ch1[i] = bytes[l];
+                stampBytes[i] = bytes[start + i];
             }
-            stamp = System.Text.Encoding.ASCII.GetString(ch1);
+            stamp = System.Text.Encoding.ASCII.GetString(stampBytes);
             stamp = stamp.Trim();
 
             if (stamp.Contains("FAT"))
@@ -182,13 +168,12 @@ namespace FileRecovery.Classes
             // NTFS is recognised from the first four bytes at 0x03 only after both FAT stamps
             // fail.
             start = 0x03;
-            ch1 = new byte[4];
-            for (var i = 0; i < ch1.Length; i++)
+            stampBytes = new byte[4];
+            for (var i = 0; i < stampBytes.Length; i++)
             {
-                var l = start + i;
-                ch1[i] = bytes[l];
+                stampBytes[i] = bytes[start + i];
             }
-            stamp = System.Text.Encoding.ASCII.GetString(ch1);
+            stamp = System.Text.Encoding.ASCII.GetString(stampBytes);
             stamp = stamp.Trim();
 
             if (stamp.Contains("NTFS"))

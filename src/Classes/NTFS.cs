@@ -5,7 +5,6 @@ using System.Text;
 using CommonLibrary;
 using System.IO;
 using System.Threading;
-using System.Diagnostics;
 
 namespace FileRecovery.Classes
 {
@@ -114,20 +113,17 @@ namespace FileRecovery.Classes
 
         public override Dictionary<ulong, FileSystemElement> GetFiles(string rootName = "Root")
         {
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
             Files = new Dictionary<ulong,FileSystemElement>();
             ThreadsSync = new Dictionary<UInt32, bool>();
 
-            byte[] temp1 = new byte[1024];
             // read info record 
             #region read $MFT record init
-            temp1 = FileSystem.ReadSector(Pointer, temp1.Length, Offset + (long)(this.MFTLogicalCluster * this.SectorsInCluster * this.BytesPerSector));
+            byte[] mftRecord = FileSystem.ReadSector(Pointer, 1024, Offset + (long)(this.MFTLogicalCluster * this.SectorsInCluster * this.BytesPerSector));
 
             // Create info structure and return result
 
             var TI = new ThreadInfo();
-            TI.Bytes = temp1;
+            TI.Bytes = mftRecord;
             NTFS_FileInformation FI = null;
             try
             {
@@ -166,16 +162,15 @@ namespace FileRecovery.Classes
                     else
                         LastMpByte = MpByte;
 
-                    byte[] temp = null;
-                    temp = FileSystem.ReadSector(Pointer, (uint)LastMpByte, Offset + (long)Map);
+                    byte[] temp = FileSystem.ReadSector(Pointer, (uint)LastMpByte, Offset + (long)Map);
                     lock (Sync)
                         ThreadsSync.Add(threadNumber, false);
                     ThreadNumbers.Add(threadNumber);
-                    var TI1 = new ThreadInfo();
-                    TI1.Bytes = temp;
-                    TI1.StartNumber = threadNumber;
-                    TI1.StartSector = Map / this.BytesPerSector;
-                    while (!ThreadPool.QueueUserWorkItem(new WaitCallback(this.DoWork), TI1))
+                    var threadInfo = new ThreadInfo();
+                    threadInfo.Bytes = temp;
+                    threadInfo.StartNumber = threadNumber;
+                    threadInfo.StartSector = Map / this.BytesPerSector;
+                    while (!ThreadPool.QueueUserWorkItem(new WaitCallback(this.DoWork), threadInfo))
                     {
                         System.Threading.Thread.Sleep(1);
                     }
@@ -268,7 +263,6 @@ namespace FileRecovery.Classes
                 // Stop work if canceled
                 if (isCanceled) break;
             }
-            sw.Stop();
             return Files;
         }
 

@@ -19,7 +19,7 @@ namespace FileRecovery.Components
         public Boolean KeepFolderStructure { get; set; }
         public String TargetFolder { get; set; }
         private ResultItem currentItem;
-        Timer timer = new Timer();
+        Timer timer;
 
         int recoveredFiles;
         bool isCanceled;
