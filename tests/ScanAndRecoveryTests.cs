@@ -27,9 +27,9 @@ public class ScanAndRecoveryTests : IClassFixture<DiskImage>
 		return fileSystem.GetFiles().Values.Where(e => e.IsFile && e.IsDeleted).ToList();
 	}
 
-	// FAT16's root and FAT32's "Folder X" sit where faults 6 and 7 of the FAT walk hid them: the
-	// root holds 80 files before the deleted one, and the deleted folder's cluster is one below a
-	// live folder's. notes.md has a short name only; the NTFS stream is not the file's size. The
+	// FAT16's root and FAT32's "Folder X" sit where a wrong FAT walk misses them: the root holds
+	// 80 files before the deleted one, and the deleted folder's cluster is one below a live
+	// folder's. notes.md has a short name only; the NTFS stream is not the file's size. The
 	// listing is the second one of the volume.
 	[Theory]
 	[InlineData(0, "Root/deleted long name.bin 20000", "Docs/report in docs.txt 5000", "Folder X/inside x.txt 3000", "Root/_OTES.MD 700")]
